@@ -12,7 +12,8 @@ public partial class MainPage : ContentPage
     /// </summary>
     private string _lastRequestedUrl = "https://shop.example";
     /// <summary>
-    /// Starts true, so only a later drop-then-return transition triggers the automatic reload.
+    /// Starts true and turns false on an offline start, so coming online after it, or after a later
+    /// drop, triggers the automatic reload.
     /// </summary>
     private bool _internetPreviouslyAvailable = true;
     private bool _isFirstLoad = true;
@@ -93,6 +94,7 @@ public partial class MainPage : ContentPage
         {
             ShowNoInternetMessage();
             _isFirstLoad = true; // Mark for first load when connection is restored
+            _internetPreviouslyAvailable = false;
         }
     }
 

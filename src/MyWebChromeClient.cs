@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Webkit;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
-using Java.Lang.Annotation;
 using Microsoft.Maui.ApplicationModel;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,66 @@
+// Stand-in for Java.Lang, Java.Lang.Reflect, AndroidX.Core and the Android resource designer: Java
+// reflection answers from .NET reflection; permissions are held and asked for on the stand-in phone.
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+
+namespace Java.Lang
+{
+    public class Object
+    {
+        public Class Class => new(GetType());
+    }
+
+    public class Class(Type type) : Object
+    {
+        public Reflect.Field GetDeclaredField(string name) =>
+            new(type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
+                ?? throw new MissingFieldException(type.Name, name));
+    }
+}
+
+namespace Java.Lang.Reflect
+{
+    public class Field(FieldInfo field) : Object
+    {
+        public bool Accessible { get; set; }
+
+        public int GetInt(Object obj) =>
+            field.IsPublic || Accessible ? Convert.ToInt32(field.GetValue(obj)) : throw new FieldAccessException(field.Name);
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        public static Permission CheckSelfPermission(Context context, string permission) =>
+            Android.Phone.Held.Contains(permission) ? Permission.Granted : Permission.Denied;
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public static class ActivityCompat
+    {
+        /// <summary>
+        /// Permissions the manifest does not declare are denied and held ones granted, both without
+        /// a dialog; any other waits for the user's answer on the phone's dialog.
+        /// </summary>
+        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+        {
+            Android.Phone.Dialog = (activity, permissions, requestCode);
+            var asked = permissions.Where(p => Android.Phone.Declared.Contains(p) && !Android.Phone.Held.Contains(p)).ToArray();
+            if (asked.Length == 0)
+                Android.Phone.Answer(false);
+            else
+                Android.Phone.Show("dialog: allow " + string.Join(", ", asked) + "?");
+        }
+    }
+}
+
+namespace _Microsoft.Android.Resource.Designer
+{
+    public class ResourceConstant { }
+}
