@@ -126,7 +126,7 @@ namespace Android.Content.PM
         Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400, SmallestScreenSize = 0x800, Density = 0x1000
     }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1 }
+    public enum LaunchMode { SingleTop = 1 }
 
     public enum Permission { Granted = 0, Denied = -1 }
 }
@@ -198,7 +198,7 @@ namespace Android.Util
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 }
 
 namespace Android.Net

@@ -31,7 +31,7 @@ namespace Android
             Dialog = null;
             Picker = null;
             looper.Clear();
-            SetOnline(true);
+            Online = true;
         }
 
         public static void SetOnline(bool online)
