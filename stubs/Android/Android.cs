@@ -22,8 +22,11 @@ namespace Android.App
 
     public enum Result { Canceled = 0, Ok = -1 }
 
-    public class Application(nint handle, JniHandleOwnership transfer) : Context
+    public class Application : Context
     {
+        /// <summary>Android hands the native handle in; the stand-in has none.</summary>
+        public Application(nint handle, JniHandleOwnership transfer) { }
+
         public virtual void OnCreate() { }
     }
 
