@@ -75,9 +75,18 @@ namespace Android
                 return true;
             }
             Picker = null;
+            if (names.Length == 0)
+            {
+                activity.DeliverResult(requestCode, Result.Canceled, null);
+                return true;
+            }
             var uris = names.Select(name => Net.Uri.Parse("content://media/picked/" + name)).ToArray();
-            activity.DeliverResult(requestCode, uris.Length == 0 ? Result.Canceled : Result.Ok,
-                uris.Length == 0 ? null : new Intent(null) { Data = uris.Length == 1 ? uris[0] : null, ClipData = uris.Length > 1 ? new ClipData(uris) : null });
+            var data = new Intent(null);
+            if (uris.Length == 1)
+                data.Data = uris[0];
+            else
+                data.ClipData = new ClipData(uris);
+            activity.DeliverResult(requestCode, Result.Ok, data);
             return true;
         }
     }
