@@ -7,7 +7,7 @@ namespace OBRINOR;
 public partial class MainPage : ContentPage
 {
     /// <summary>
-    /// Reused on retry and reconnect; overwritten on every navigation, including tel: and external:
+    /// Reused on retry and reconnect; overwritten on every navigation except tel: and external:
     /// links.
     /// </summary>
     private string _lastRequestedUrl = "https://shop.example";
@@ -124,9 +124,6 @@ public partial class MainPage : ContentPage
     }
     private async void WebView_Navigating(object sender, WebNavigatingEventArgs e)
     {
-        // Keeps the previous value when Url is null, so retry never gets a null address.
-        _lastRequestedUrl = e.Url ?? _lastRequestedUrl; // Save the URL being navigated to
-
         //Open phone links in the same phone application
         if (!string.IsNullOrEmpty(e.Url) && e.Url.StartsWith("tel:", StringComparison.OrdinalIgnoreCase))
         {
@@ -160,6 +157,9 @@ public partial class MainPage : ContentPage
             }
             return;
         }
+
+        // Keeps the previous value when Url is null, so retry never gets a null address.
+        _lastRequestedUrl = e.Url ?? _lastRequestedUrl; // Save the URL being navigated to
 
         // Check internet before navigation
         if (Connectivity.Current.NetworkAccess != NetworkAccess.Internet)

@@ -122,17 +122,10 @@ namespace OBRINOR
                 bool isMultiple = false;
                 try
                 {
-                    // Reads the chooser mode by reflection; any failure falls back to single
-                    // selection.
-                    var modeField = fileChooserParams?.Class.GetDeclaredField("Mode");
-                    if (modeField != null)
+                    // Reads the chooser mode; any failure falls back to single selection.
+                    if (fileChooserParams?.Mode == ChromeFileChooserMode.OpenMultiple)
                     {
-                        modeField.Accessible = true;
-                        int mode = modeField.GetInt(fileChooserParams);
-                        if (mode == 1) // MODE_OPEN_MULTIPLE
-                        {
-                            isMultiple = true;
-                        }
+                        isMultiple = true;
                     }
                 }
                 catch

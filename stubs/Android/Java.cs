@@ -1,34 +1,18 @@
-// Stand-in for Java.Lang, Java.Lang.Reflect, AndroidX.Core and the Android resource designer: Java
-// reflection answers from .NET reflection; permissions are held and asked for on the stand-in phone.
-using System.Reflection;
+// Stand-in for Java.Lang, Java.Lang.Reflect, AndroidX.Core and the Android resource designer:
+// permissions are held and asked for on the stand-in phone.
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
 
 namespace Java.Lang
 {
-    public class Object
-    {
-        public Class Class => new(GetType());
-    }
-
-    public class Class(Type type) : Object
-    {
-        public Reflect.Field GetDeclaredField(string name) =>
-            new(type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
-                ?? throw new MissingFieldException(type.Name, name));
-    }
+    public class Object { }
 }
 
 namespace Java.Lang.Reflect
 {
-    public class Field(FieldInfo field) : Object
-    {
-        public bool Accessible { get; set; }
-
-        public int GetInt(Object obj) =>
-            field.IsPublic || Accessible ? Convert.ToInt32(field.GetValue(obj)) : throw new FieldAccessException(field.Name);
-    }
+    // Only named by a using in MauiProgram.
+    public class Field : Object { }
 }
 
 namespace AndroidX.Core.Content

@@ -91,10 +91,11 @@ namespace Android.Webkit
 
         public class FileChooserParams : Java.Lang.Object
         {
-            /// <summary>0 opens one file, 1 several.</summary>
-            public int Mode;
+            public ChromeFileChooserMode Mode { get; init; }
         }
     }
+
+    public enum ChromeFileChooserMode { Open = 0, OpenMultiple = 1 }
 
     public class CookieManager : Java.Lang.Object
     {

@@ -111,7 +111,7 @@ public static class Handset
                     Phone.Show("no permission dialog");
                 break;
             case "upload":
-                if (!chrome.OnShowFileChooser(Web, new FileInput(), new() { Mode = words.Contains("multiple") ? 1 : 0 }))
+                if (!chrome.OnShowFileChooser(Web, new FileInput(), new() { Mode = words.Contains("multiple") ? ChromeFileChooserMode.OpenMultiple : ChromeFileChooserMode.Open }))
                     Phone.Show("no chooser shown");
                 break;
             case "pick" when words.Length > 1:
