@@ -32,13 +32,13 @@ namespace OBRINOR
             Window.SetSoftInputMode(SoftInput.AdjustResize);
 
             // Status bar colouring needs API 21 or higher.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // شما می‌خواهید statusBarColor=#fdb815 باشد
                 Window.SetStatusBarColor(Android.Graphics.Color.ParseColor("#fdb815"));
 
                 // این بخش را برای آیکن‌های روشن/تیره می‌خواهید (مثل overlay)
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     // Existing flags are kept and the light-status-bar bit is OR-ed in, so other
                     // visibility settings survive.

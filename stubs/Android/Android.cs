@@ -138,7 +138,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { UpsideDownCake = 34 }
+    public enum BuildVersionCodes { Lollipop = 21, M = 23, UpsideDownCake = 34 }
 
     public static class Build
     {
