@@ -42,10 +42,8 @@ namespace OBRINOR
                 {
                     // Existing flags are kept and the light-status-bar bit is OR-ed in, so other
                     // visibility settings survive.
-                    int flags = (int)Window.DecorView.SystemUiVisibility;
                     // اگر نمی‌خواهید statusBarDarkContentEnabled، این بخش را حذف کنید
-                    flags |= 0x00002000; // SystemUiFlags.LightStatusBar
-                    Window.DecorView.SystemUiVisibility = (StatusBarVisibility)flags;
+                    Window.DecorView.SystemUiVisibility |= (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 }
             }
 

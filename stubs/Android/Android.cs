@@ -157,6 +157,9 @@ namespace Android.Views
     [Flags]
     public enum StatusBarVisibility { }
 
+    [Flags]
+    public enum SystemUiFlags { LightStatusBar = 0x2000 }
+
     public class View : Java.Lang.Object
     {
         public StatusBarVisibility SystemUiVisibility { get; set; }

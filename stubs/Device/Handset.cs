@@ -4,6 +4,7 @@ using System.Reflection;
 using Android;
 using Android.App;
 using Android.Runtime;
+using Android.Views;
 using Android.Webkit;
 using Microsoft.Maui.Controls;
 
@@ -128,7 +129,7 @@ public static class Handset
     static void ShowScreen()
     {
         var window = Activity.Window;
-        Phone.Show($"status bar {window.StatusBarColor}{(((int)window.DecorView.SystemUiVisibility & 0x2000) != 0 ? " with light-status-bar icons" : "")}, soft input {window.SoftInputMode}");
+        Phone.Show($"status bar {window.StatusBarColor}{(((SystemUiFlags)window.DecorView.SystemUiVisibility).HasFlag(SystemUiFlags.LightStatusBar) ? " with light-status-bar icons" : "")}, soft input {window.SoftInputMode}");
         foreach (var element in Shown(Page))
         {
             string line = element switch
