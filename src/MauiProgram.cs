@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Webkit;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
-using Java.Lang.Reflect;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Hosting;

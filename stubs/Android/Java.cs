@@ -1,4 +1,4 @@
-// Stand-in for Java.Lang, Java.Lang.Reflect, AndroidX.Core and the Android resource designer:
+// Stand-in for Java.Lang, AndroidX.Core and the Android resource designer:
 // permissions are held and asked for on the stand-in phone.
 using Android.App;
 using Android.Content;
@@ -7,12 +7,6 @@ using Android.Content.PM;
 namespace Java.Lang
 {
     public class Object { }
-}
-
-namespace Java.Lang.Reflect
-{
-    // Only named by a using in MauiProgram.
-    public class Field : Object { }
 }
 
 namespace AndroidX.Core.Content
